@@ -224,7 +224,7 @@ public class DayManager : MonoBehaviour
             if (squad == null) continue;
 
             // Any active squad not Idle is counted as away from base and destroyed.
-            if (squad.gameObject != null && squad.gameObject.activeInHierarchy && squad.CurrentState != SquadState.Idle)
+            if (squad.gameObject != null && squad.gameObject.activeInHierarchy && squad.CurrentState != SquadState.IdleAtBase)
             {
                 squadWasDestroyed = true;
                 

@@ -181,7 +181,7 @@ public class ExpeditionManager : MonoBehaviour
         // idle.
         foreach (var squad in activeSquads)
         {
-            if (squad.HomeHeadquarters == hq && squad.CurrentState == SquadState.Idle)
+            if (squad.HomeHeadquarters == hq && squad.CurrentState == SquadState.IdleAtBase)
             {
                 squad.SendToLocation(target);
                 return true;

@@ -213,7 +213,7 @@ public class GameManager : MonoBehaviour
 
     private void Start()
     {
-        if (currentButtonMode != GameMode.StoryMode)
+        if (currentButtonMode != GameMode.Story)
         {
             // Очищаем цели Сюжетного режима для Выживания
             targetBuildings.Clear();
@@ -473,7 +473,7 @@ public class GameManager : MonoBehaviour
     // =========================================================
     private void HandleCycleEnded()
     {
-        if (currentButtonMode == GameMode.StoryMode)
+        if (currentButtonMode == GameMode.Story)
         {
             // Story mode ends the run when the cycle ends; survival continues into the next cycle.
             TriggerStoryResult();

@@ -1,0 +1,81 @@
+// Stand-in for the Unity engine: 2D colliders and bodies that keep their values, and point
+// queries that find the enabled colliders of active objects containing a point.
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum RigidbodyType2D { Dynamic, Kinematic, Static }
+    public enum SimulationMode2D { FixedUpdate, Update, Script }
+
+    public class Collider2D : Behaviour
+    {
+        public bool isTrigger;
+        public Vector2 offset;
+        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+        public virtual bool OverlapPoint(Vector2 point) => false;
+    }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = Vector2.one;
+
+        /// <summary>The point is taken into the collider's local space, so scale and rotation count.</summary>
+        public override bool OverlapPoint(Vector2 point)
+        {
+            var local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
+            return Mathf.Abs(local.x - offset.x) <= size.x / 2f && Mathf.Abs(local.y - offset.y) <= size.y / 2f;
+        }
+    }
+
+    public class Rigidbody2D : Component
+    {
+        public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
+        public float gravityScale = 1f;
+        public float mass = 1f;
+        public bool simulated = true;
+        public Vector2 linearVelocity;
+        public float angularVelocity;
+
+        public Vector2 position
+        {
+            get => transform.position;
+            set => transform.position = new Vector3(value.x, value.y, transform.position.z);
+        }
+        public void MovePosition(Vector2 target) => position = target;
+        public void WakeUp() { }
+    }
+
+    public class Joint2D : Behaviour { }
+
+    public class TargetJoint2D : Joint2D
+    {
+        public Vector2 anchor;
+        public Vector2 target;
+        public float maxForce;
+        public float frequency;
+        public float dampingRatio;
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider { get; internal set; }
+        public Vector2 point { get; internal set; }
+        public Transform transform => collider != null ? collider.transform : null;
+        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
+    }
+
+    public static class Physics2D
+    {
+        public static SimulationMode2D simulationMode { get; set; } = SimulationMode2D.FixedUpdate;
+
+        public static Collider2D[] OverlapPointAll(Vector2 point) =>
+            Object.FindObjectsByType<Collider2D>(FindObjectsSortMode.None).Where(c => c.enabled && c.OverlapPoint(point)).ToArray();
+
+        /// <summary>With a zero direction: every collider containing the origin.</summary>
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction) =>
+            OverlapPointAll(origin).Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray();
+
+        public static bool Simulate(float deltaTime) => true;
+        public static void SyncTransforms() { }
+    }
+}
