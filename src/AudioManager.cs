@@ -74,7 +74,7 @@ public class AudioManager : MonoBehaviour
     [SerializeField] private AudioData gameOver;
 
     private float _normalSFXVolume;
-    private const string SFX_VOLUME_PARAM = "sfxVolume";
+    private const string SFX_VOLUME_PARAM = "SFXVolume";
 
     private void Awake()
     {
@@ -262,8 +262,9 @@ public class AudioManager : MonoBehaviour
     
     public void SetPauseAudio(bool isPaused)
     {
-        // -80 dB is the mixer floor and acts as silence; the restore value is whatever
-        // _normalSFXVolume holds.
+        // -80 dB is the mixer floor and acts as silence; the level before the pause is kept to
+        // restore it.
+        if (isPaused && mainMixer.GetFloat(SFX_VOLUME_PARAM, out float currentDb) && currentDb > -80f) _normalSFXVolume = currentDb;
         float targetDb = isPaused ? -80f : _normalSFXVolume;
         mainMixer.SetFloat(SFX_VOLUME_PARAM, targetDb);
     }

@@ -14,6 +14,7 @@ namespace UnityEngine
     public static class EngineHost
     {
         static readonly List<GameObject> objects = new List<GameObject>();
+        internal static readonly List<Component> components = new List<Component>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<(Object obj, float due)> destroys = new List<(Object, float)>();
@@ -160,7 +161,7 @@ namespace UnityEngine
                 go.transform.parentValue = null;
                 foreach (var g in all)
                 {
-                    foreach (var c in g.components) c.destroyed = true;
+                    foreach (var c in g.components) { c.destroyed = true; Untrack(c); }
                     g.destroyed = true;
                     objects.Remove(g);
                 }
@@ -170,6 +171,7 @@ namespace UnityEngine
                 if (c is MonoBehaviour b) Dispose(b);
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
+                Untrack(c);
             }
             else obj.destroyed = true;
         }
@@ -183,17 +185,23 @@ namespace UnityEngine
             behaviours.Remove(b);
         }
 
-        internal static IEnumerable<T> SceneComponents<T>(bool includeInactive)
+        static readonly Dictionary<Type, List<Component>> byType = new Dictionary<Type, List<Component>>();
+        static int componentsVersion, byTypeVersion;
+        internal static void Track(Component c) { components.Add(c); componentsVersion++; }
+        internal static void Untrack(Component c) { components.Remove(c); componentsVersion++; }
+
+        internal static List<T> SceneComponents<T>(bool includeInactive)
         {
-            foreach (var go in objects.ToList())
-                if (!go.destroyed && !go.IsAsset && (includeInactive || go.activeInHierarchy))
-                    foreach (var c in go.Live<T>()) yield return c;
-            if (typeof(T).IsSubclassOf(typeof(GameObject)) || typeof(T) == typeof(GameObject))
-                foreach (var go in objects.Where(o => !o.IsAsset && (includeInactive || o.activeInHierarchy)).OfType<T>()) yield return go;
+            if (byTypeVersion != componentsVersion) { byType.Clear(); byTypeVersion = componentsVersion; }
+            if (!byType.TryGetValue(typeof(T), out var ofType))
+                byType[typeof(T)] = ofType = components.Where(c => c is T).ToList();
+            var found = new List<T>();
+            foreach (var c in ofType)
+                if (!c.destroyed && !c.gameObject.IsAsset && (includeInactive || c.gameObject.activeInHierarchy)) found.Add((T)(object)c);
+            return found;
         }
 
-        internal static IEnumerable<T> AllObjects<T>() =>
-            objects.Where(o => !o.destroyed).SelectMany(o => o.Live<T>());
+        internal static IEnumerable<T> AllObjects<T>() => components.Where(c => !c.destroyed).OfType<T>().ToList();
 
         /// <summary>The scene's live game objects, for the host to find things by name.</summary>
         public static IEnumerable<GameObject> SceneObjects => objects.Where(o => !o.destroyed && !o.IsAsset).ToList();
@@ -260,7 +268,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in objects.Where(o => o.transform.parent == null).ToList()) DestroyNow(go);
-            objects.Clear(); behaviours.Clear(); destroys.Clear(); coroutines.Clear(); invokes.Clear(); scenes.Clear();
+            objects.Clear(); components.Clear(); behaviours.Clear(); destroys.Clear(); coroutines.Clear(); invokes.Clear(); scenes.Clear();
             pendingScene = null; ActiveScene = null; QuitRequested = false;
             Time.timeScale = 1f;
             Input.InputState.Reset();

@@ -75,6 +75,7 @@ namespace UnityEngine
             transform = rect ? new RectTransform() : new Transform();
             transform.owner = this;
             this.components.Add(transform);
+            EngineHost.Track(transform);
             EngineHost.Register(this);
             foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
         }
@@ -104,12 +105,15 @@ namespace UnityEngine
                 var rt = new RectTransform();
                 transform.MoveTo(rt);
                 components[components.IndexOf(transform)] = rt;
+                EngineHost.Untrack(transform);
+                EngineHost.Track(rt);
                 transform = rt;
                 return rt;
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
             components.Add(c);
+            EngineHost.Track(c);
             if (activeInHierarchy) EngineHost.Activate(this);
             return c;
         }

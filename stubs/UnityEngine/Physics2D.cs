@@ -19,10 +19,10 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
 
-        /// <summary>The point is taken into the collider's local space, so scale and rotation count.</summary>
+        /// <summary>The point is taken into the collider's local space, so scale and rotation about z count.</summary>
         public override bool OverlapPoint(Vector2 point)
         {
-            var local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
+            var local = transform.InverseTransformPoint(new Vector3(point.x, point.y, 0));
             return Mathf.Abs(local.x - offset.x) <= size.x / 2f && Mathf.Abs(local.y - offset.y) <= size.y / 2f;
         }
     }
