@@ -226,7 +226,7 @@ public static class GameplayScene
             var proxy = EngineHost.CreatePrefab("HubProxy", typeof(BoxCollider2D), typeof(Room_HubResourceProxy));
             proxy.GetComponent<Room_HubResourceProxy>().Set("widthInCells", 2).Set("heightInCells", 1);
 
-            Hub = Make<Room_Hub>("Hub", "Центральный хаб", RoomType.Hub, 6, Settings(ResourceType.Ice, PioneerRole.Scout, 0, 10f, storm: true), true, false);
+            Hub = Make<Room_Hub>("Hub", "Центральный хаб", RoomType.Hub, 6, Settings(ResourceType.Ice, PioneerRole.Scout, 0, 10f, storm: true), true, true);
             Hub.GetComponent<Room_Hub>().Set("isHubRoom", true).Set("foodConsumptionPerPioneer", 1).Set("iceConsumptionPerTick", 2)
                 .Set("resourceProxyPrefab", proxy.GetComponent<Room_HubResourceProxy>());
             Generator = Make<Room_Generator>("Generator", "Генератор", RoomType.ManualGenerator, 2,

@@ -55,12 +55,13 @@ public class GameManager : MonoBehaviour
         // 2. ЕДИНЫЙ СКВОЗНОЙ ПОИСК ОТРЯДОВ: учитываем всех жителей из списка activeSquads
         if (ExpeditionManager.Instance != null && ExpeditionManager.Instance.activeSquads != null)
         {
-            // Null squads and squads with no pioneer list add nothing instead of throwing.
+            // Null squads and squads with no pioneer list add nothing instead of throwing; a squad's
+            // pioneers still seated in their headquarters were counted with the rooms.
             foreach (ExpeditionSquad squad in ExpeditionManager.Instance.activeSquads)
             {
                 if (squad != null && squad.pioneersInSquad != null)
                 {
-                    currentBaseOccupants += squad.pioneersInSquad.Count;
+                    currentBaseOccupants += squad.pioneersInSquad.FindAll(p => p != null && p.CurrentRoom == null).Count;
                 }
             }
         }
@@ -339,8 +340,7 @@ public class GameManager : MonoBehaviour
         dynamicFoodRequiredAmount = baseF > 0 ? baseF * survivalDaysReserve : 50;
 
         foodCrisisActive = true;
-        // The deadline is an absolute DayCount, but the on-screen countdown subtracts
-        // CurrentDayInCycle.
+        // The deadline is an absolute DayCount, and the on-screen countdown counts from DayCount.
         foodCrisisTargetDay = DayManager.Instance.DayCount + crisisDurationDays;
 
         UpdateScreenObjectivesUI();
@@ -446,7 +446,7 @@ public class GameManager : MonoBehaviour
         {
             int currentIce = GetResourceCount(ResourceType.Ice);
 
-            float timeLeftUntilCrisisEnd = iceCrisisTargetDay - DayManager.Instance.CurrentDayInCycle - timeOfDayPercentage + 1;
+            float timeLeftUntilCrisisEnd = iceCrisisTargetDay - DayManager.Instance.DayCount - timeOfDayPercentage + 1;
             timeLeftUntilCrisisEnd = UnityEngine.Mathf.Max(0, timeLeftUntilCrisisEnd);
 
             sb.AppendLine($"<color=#{crisisHex}>! КРИЗИС: Накопить Лед ({currentIce}/{dynamicIceRequiredAmount}) {timeDeadlineText} {timeLeftUntilCrisisEnd:F1} {timeDaysText}");
@@ -458,7 +458,7 @@ public class GameManager : MonoBehaviour
         {
             int currentFood = GetResourceCount(ResourceType.Food);
 
-            float timeLeftUntilCrisisEnd = foodCrisisTargetDay - DayManager.Instance.CurrentDayInCycle - timeOfDayPercentage + 1;
+            float timeLeftUntilCrisisEnd = foodCrisisTargetDay - DayManager.Instance.DayCount - timeOfDayPercentage + 1;
             timeLeftUntilCrisisEnd = UnityEngine.Mathf.Max(0, timeLeftUntilCrisisEnd);
 
             sb.AppendLine($"<color=#{crisisHex}>! КРИЗИС: Накопить Провиант ({currentFood}/{dynamicFoodRequiredAmount}) {timeDeadlineText} {timeLeftUntilCrisisEnd:F1} {timeDaysText}");
