@@ -116,7 +116,7 @@ public class EconomyTests
         Assert.DoesNotContain("КРИЗИС", game.Text("Objectives"));
         Assert.Equal(3f, Time.timeScale);
         GameManager.Instance.NotifyFoodDepleted(); // the deadline counts from the day number, not the day in the cycle
-        Assert.Matches(@"Накопить Провиант \(\d+/\d+\) Срок: 2\.\d", game.Text("Objectives"));
+        Assert.Matches(@"Накопить Провиант \(\d+/\d+\) Срок: (2\.9|3\.0) дн", game.Text("Objectives"));
     }
 
     [Fact]
