@@ -90,17 +90,28 @@ public class Host
 
     /// <summary>
     /// The active scene object named NAME (a trailing "(Clone)" is ignored), or the one whose path ends
-    /// in Parent/Child; NAME#N takes the Nth such object.
+    /// in Parent/Child; a segment written NAME#N takes the Nth such object, and the rest of the path is
+    /// looked for under it.
     /// </summary>
     public GameObject Find(string name)
     {
-        int index = 1;
-        int hash = name.LastIndexOf('#');
-        if (hash > 0) { index = int.Parse(name[(hash + 1)..]); name = name[..hash]; }
         var wanted = name.Split('/');
-        var found = EngineHost.SceneObjects.Where(o => o.activeInHierarchy && PathEndsWith(o, wanted)).Skip(index - 1).FirstOrDefault();
-        return found ?? throw new ArgumentException($"no active object named {name}");
+        GameObject scope = null;
+        int numbered = Array.FindIndex(wanted, s => s.Contains('#'));
+        if (numbered >= 0)
+        {
+            string segment = wanted[numbered];
+            int hash = segment.LastIndexOf('#');
+            wanted[numbered] = segment[..hash];
+            scope = Matches(wanted[..(numbered + 1)], null).Skip(int.Parse(segment[(hash + 1)..]) - 1).FirstOrDefault();
+            wanted = wanted[(numbered + 1)..];
+            if (scope == null || wanted.Length == 0) return scope ?? throw new ArgumentException($"no active object named {name}");
+        }
+        return Matches(wanted, scope).FirstOrDefault() ?? throw new ArgumentException($"no active object named {name}");
     }
+
+    static IEnumerable<GameObject> Matches(string[] wanted, GameObject under) =>
+        EngineHost.SceneObjects.Where(o => o.activeInHierarchy && PathEndsWith(o, wanted) && (under == null || o.transform.IsChildOf(under.transform)));
 
     static string Plain(string name) => name.EndsWith("(Clone)") ? name[..^7] : name;
 

@@ -28,6 +28,9 @@ public sealed class Game
     public string Text(string name) => Find<TMP_Text>(name).text;
     public int Stock(ResourceType type) => MainBaseInventory.Instance.GetResourceCount(type);
 
+    /// <summary>The mouse command that points at the centre of a grid cell.</summary>
+    public string MouseOnCell(int x, int y) => "mouse " + At(new Vector3(x * GameplayScene.Cell + 2, y * GameplayScene.Cell + 2, 0));
+
     /// <summary>The screen position of a point of the world, for the mouse commands.</summary>
     public string At(Vector3 world)
     {

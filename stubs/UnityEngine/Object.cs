@@ -176,6 +176,7 @@ namespace UnityEngine
         public Transform parent { get => parentValue; set => SetParent(value, true); }
         public Transform root => parentValue == null ? this : parentValue.root;
         public int childCount => children.Count;
+        public bool IsChildOf(Transform ancestor) => this == ancestor || parentValue != null && parentValue.IsChildOf(ancestor);
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         public void SetAsFirstSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Insert(0, this); } }
