@@ -434,8 +434,9 @@ public abstract class PioneerBase : MonoBehaviour, IBeginDragHandler, IDragHandl
         }
 
         // When AssignPioneer refuses the pioneer, for example a full room, the drop falls back the
-        // same way as a drop outside any room.
-        if (targetRoom == null || !targetRoom.AssignPioneer(this))
+        // same way as a drop outside any room. A shop preview (no previous room) never takes a seat:
+        // the shop places the hired pioneer itself.
+        if (targetRoom == null || previousRoom == null || !targetRoom.AssignPioneer(this))
         {
             ReturnToPreviousPosition();
         }
