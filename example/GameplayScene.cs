@@ -242,7 +242,7 @@ public static class GameplayScene
                 Settings(ResourceType.RareEarthMetals, PioneerRole.Electrician, 1, 30f, storm: true), false, false,
                 Cost(ResourceType.Regolith, 20), Cost(ResourceType.Titanium, 5));
             Headquarters = Make<Room_IntelligenceHeadquarters>("Headquarters", "Штаб разведки", RoomType.ReconHeadquarters, 3,
-                Settings(ResourceType.Electricity, PioneerRole.Scout, 0, 10f, storm: true), false, true, Cost(ResourceType.Regolith, 10));
+                Settings(ResourceType.Electricity, PioneerRole.Scout, 1, 20f, storm: true), false, true, Cost(ResourceType.Regolith, 10));
         }
 
         public List<BuildingData> Buildings()

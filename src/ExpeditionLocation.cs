@@ -88,6 +88,8 @@ public class ExpeditionLocation : MonoBehaviour
         IsCleared = false;
         clearedOutcomeText = string.Empty;
         isTargetedForInteraction = false;
+        // The map button disabled when the squad was sent home works again.
+        if (TryGetComponent<Button>(out var mapButton)) mapButton.interactable = true;
 
         // Сбрасываем локальный скейл к исходному
         transform.localScale = originalScale;

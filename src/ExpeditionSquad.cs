@@ -151,6 +151,8 @@ public class ExpeditionSquad : MonoBehaviour
         // Squads that have no current location are treated as leaving from the main base.
         DepartureLocation = (CurrentLocation != null) ? CurrentLocation : ExpeditionManager.Instance.mainBaseLocation;
         TargetLocation = target;
+        // The location being left no longer holds this squad.
+        if (CurrentLocation != null) CurrentLocation.OnSquadArrived(null);
         CurrentLocation = null;
         CurrentState = TargetLocation.IsMainBase ? SquadState.Returning : SquadState.Traveling;
 
@@ -406,10 +408,8 @@ public class ExpeditionSquad : MonoBehaviour
                 CurrentLocation.OnSquadArrived(null);
             }
 
-            // The squad is emptied and unlinked from its headquarters after a return, and is then
-            // reassembled from a headquarters.
-            pioneersInSquad.Clear();
-            HomeHeadquarters = null;
+            // The squad stays linked to its headquarters with its pioneers, so it can be sent again;
+            // the headquarters updates its composition as pioneers come and go.
             UpdateInventoryHUD();
             UpdateHUDVisibility();
             ExpeditionManager.Instance.NotifySquadArrived(this);

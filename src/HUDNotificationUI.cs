@@ -54,8 +54,8 @@ public class HUDNotificationUI : MonoBehaviour
 
         if (notificationText != null)
         {
-         // Если отряд уже летит ДОМОЙ (состояние Returning)
-            if (squad.CurrentState == SquadState.Returning)
+         // Если отряд вернулся на главную базу
+            if (squad.CurrentLocation != null && squad.CurrentLocation.IsMainBase)
             {
              notificationText.text = squad.squadName + " вернулся домой с добычей!";
             }

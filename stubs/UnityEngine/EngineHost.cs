@@ -46,6 +46,7 @@ namespace UnityEngine
         {
             Time.Advance(unscaledDeltaTime);
             if (pendingScene != null) LoadPending();
+            Physics2D.SyncTransforms();
             RunStarts();
             foreach (var b in Ready()) Call(b, "Update");
             foreach (var inv in invokes.Where(i => i.due <= Time.time).ToList())

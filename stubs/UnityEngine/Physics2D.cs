@@ -11,7 +11,29 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
+        private bool synced;
+        private Vector3 syncedPosition, syncedScale;
+        private Quaternion syncedRotation;
+
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+
+        /// <summary>Physics sees the transform as it was at the last physics step or SyncTransforms.</summary>
+        internal void Sync()
+        {
+            synced = true;
+            syncedPosition = transform.position;
+            syncedRotation = transform.rotation;
+            syncedScale = transform.lossyScale;
+        }
+
+        /// <summary>The point in the collider's local space as physics knows it.</summary>
+        protected Vector2 ToLocal(Vector2 point)
+        {
+            if (!synced) Sync();
+            var v = Quaternion.Inverse(syncedRotation) * (new Vector3(point.x, point.y, syncedPosition.z) - syncedPosition);
+            return new Vector2(syncedScale.x != 0 ? v.x / syncedScale.x : 0, syncedScale.y != 0 ? v.y / syncedScale.y : 0);
+        }
+
         public virtual bool OverlapPoint(Vector2 point) => false;
     }
 
@@ -19,10 +41,9 @@ namespace UnityEngine
     {
         public Vector2 size = Vector2.one;
 
-        /// <summary>The point is taken into the collider's local space, so scale and rotation about z count.</summary>
         public override bool OverlapPoint(Vector2 point)
         {
-            var local = transform.InverseTransformPoint(new Vector3(point.x, point.y, 0));
+            var local = ToLocal(point);
             return Mathf.Abs(local.x - offset.x) <= size.x / 2f && Mathf.Abs(local.y - offset.y) <= size.y / 2f;
         }
     }
@@ -76,6 +97,10 @@ namespace UnityEngine
             OverlapPointAll(origin).Select(c => new RaycastHit2D { collider = c, point = origin }).ToArray();
 
         public static bool Simulate(float deltaTime) => true;
-        public static void SyncTransforms() { }
+        /// <summary>Hands the transforms to physics; the engine also does it at each physics step, before Update.</summary>
+        public static void SyncTransforms()
+        {
+            foreach (var c in Object.FindObjectsByType<Collider2D>(FindObjectsSortMode.None)) c.Sync();
+        }
     }
 }
