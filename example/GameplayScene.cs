@@ -28,7 +28,7 @@ public static class GameplayScene
 
         var background = Kit.Obj("Background", null, typeof(SpriteRenderer), typeof(ParallaxBackground));
         background.transform.position = new Vector3(4, 0, 10);
-        background.GetComponent<SpriteRenderer>().sprite = Kit.Blank(3000, 1500);
+        background.GetComponent<SpriteRenderer>().sprite = Kit.Blank(1000, 1500);
         var light = Kit.Obj("Global Light 2D", null, typeof(Light2D)).GetComponent<Light2D>();
 
         Kit.Obj("MainBase", null, typeof(MainBaseInventory)).GetComponent<MainBaseInventory>().Set("startingResources", new List<StartingResource>

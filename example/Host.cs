@@ -68,12 +68,12 @@ public class Host
                 break;
             case "scroll": Mouse.scroll.Set(new Vector2(0, Number(Arg(1)))); break;
             case "click": Click(Find(Arg(1))); break;
-            case "enter": Send<IPointerEnterHandler>(Find(Arg(1)), h => h.OnPointerEnter(Event()), true); break;
+            case "enter": Send<IPointerEnterHandler>(Pointed(Arg(1)), h => h.OnPointerEnter(Event()), true); break;
             case "exit": Send<IPointerExitHandler>(Find(Arg(1)), h => h.OnPointerExit(Event()), true); break;
             case "drag":
                 Mouse.leftButton.Press();
-                dragged = Find(Arg(1));
-                Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(Event()));
+                dragged = Pointed(Arg(1));
+                if (dragged != null) Send<IBeginDragHandler>(dragged, h => h.OnBeginDrag(Event()));
                 break;
             case "type": Find(Arg(1)).GetComponent<TMP_InputField>().text = Arg(2); break;
             case "set": Set(Find(Arg(1)), Arg(2)); break;
@@ -129,6 +129,7 @@ public class Host
     /// <summary>Calls the handlers on the object, or on the nearest parent that has one; with all, on every ancestor too.</summary>
     static void Send<T>(GameObject target, Action<T> call, bool all = false)
     {
+        if (target == null) return;
         for (var t = target.transform; t != null; t = t.parent)
         {
             var handlers = t.GetComponents<T>();
@@ -146,6 +147,15 @@ public class Host
             if (group != null && (!group.blocksRaycasts || !group.interactable)) return false;
         }
         return true;
+    }
+
+    /// <summary>The object named, when the pointer can reach it.</summary>
+    GameObject Pointed(string name)
+    {
+        var go = Find(name);
+        if (Reachable(go)) return go;
+        output.WriteLine($"({go.name} takes no pointer)");
+        return null;
     }
 
     void Click(GameObject go)

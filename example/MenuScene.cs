@@ -1,3 +1,4 @@
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -16,5 +17,26 @@ public static class MenuScene
         Kit.Button("Story", menu.transform, "Сюжет", menu.PlayStoryMode);
         Kit.Button("Survival", menu.transform, "Выживание", menu.PlaySurvivalMode);
         Kit.Button("Exit", menu.transform, "Выход", menu.QuitGame);
+
+        var settings = Kit.Ui("Settings", canvas.transform, typeof(GameSettings)).GetComponent<GameSettings>();
+        TMP_Dropdown Dropdown(string name)
+        {
+            var d = Kit.Ui(name, settings.transform, typeof(TMP_Dropdown)).GetComponent<TMP_Dropdown>();
+            d.captionText = Kit.Text("Caption", d.transform);
+            return d;
+        }
+        var resolution = Dropdown("Resolution");
+        var fps = Dropdown("Fps");
+        var fullscreen = Kit.Toggle("Fullscreen", settings.transform);
+        var music = Kit.Ui("Music", settings.transform, typeof(Slider)).GetComponent<Slider>();
+        var effects = Kit.Ui("Effects", settings.transform, typeof(Slider)).GetComponent<Slider>();
+        // The controls call the settings' public methods, as the comments in GameSettings ask.
+        resolution.onValueChanged.AddListener(settings.SetResolution);
+        fps.onValueChanged.AddListener(settings.SetFpsLimit);
+        fullscreen.onValueChanged.AddListener(settings.SetFullscreen);
+        music.onValueChanged.AddListener(settings.SetMusicVolume);
+        effects.onValueChanged.AddListener(settings.SetSFXVolume);
+        settings.Set("audioMixer", Kit.Mixer).Set("resolutionDropdown", resolution).Set("fpsDropdown", fps)
+            .Set("fullscreenToggle", fullscreen).Set("musicSlider", music).Set("sfxSlider", effects);
     }
 }

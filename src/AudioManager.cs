@@ -369,9 +369,10 @@ public class AudioManager : MonoBehaviour
         
         if (_activeMusicSource != null)
         {
-            // The music source is stopped directly; no crossfade coroutine is started, so Update
-            // will start the next track once nothing is fading.
+            // The music source is stopped directly, and the manager is disabled so that Update does
+            // not start the next track.
             _activeMusicSource.Stop();
+            enabled = false;
         }
     }
 }

@@ -10,10 +10,10 @@ public sealed class Game
     public readonly StringWriter Output = new StringWriter();
     public readonly Host Host;
 
-    public Game(string mode = null)
+    public Game(string mode = null, string prefsFile = null)
     {
         EngineHost.Reset();
-        PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "spacebase-tests", Guid.NewGuid() + ".txt");
+        PlayerPrefs.FilePath = prefsFile ?? Path.Combine(Path.GetTempPath(), "spacebase-tests", Guid.NewGuid() + ".txt");
         Host = new Host(Output);
         if (mode != null) Do("click " + mode, "wait 0.1");
     }

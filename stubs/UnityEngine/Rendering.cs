@@ -47,16 +47,25 @@ namespace UnityEngine
 
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
+    /// <summary>
+    /// The host's screen, 1920 x 1080 full screen unless set; like the engine, the player keeps the
+    /// chosen window mode in PlayerPrefs and starts in it again.
+    /// </summary>
     public static class Screen
     {
+        const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height", ModeKey = "Screenmanager Fullscreen mode";
         static Resolution Mode(int w, int h) => new Resolution { width = w, height = h, refreshRateRatio = new RefreshRate { numerator = 60, denominator = 1 } };
 
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        public static int width => PlayerPrefs.GetInt(WidthKey, 1920);
+        public static int height => PlayerPrefs.GetInt(HeightKey, 1080);
         /// <summary>The display modes the host's monitor offers.</summary>
         public static Resolution[] resolutions { get; set; } = { Mode(1280, 720), Mode(1600, 900), Mode(1920, 1080) };
         public static Resolution currentResolution => Mode(width, height);
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
+        public static FullScreenMode fullScreenMode
+        {
+            get => (FullScreenMode)PlayerPrefs.GetInt(ModeKey, (int)FullScreenMode.FullScreenWindow);
+            set => PlayerPrefs.SetInt(ModeKey, (int)value);
+        }
         public static bool fullScreen
         {
             get => fullScreenMode != FullScreenMode.Windowed;
@@ -65,7 +74,9 @@ namespace UnityEngine
 
         public static void SetResolution(int w, int h, FullScreenMode mode)
         {
-            width = w; height = h; fullScreenMode = mode;
+            PlayerPrefs.SetInt(WidthKey, w);
+            PlayerPrefs.SetInt(HeightKey, h);
+            fullScreenMode = mode;
         }
     }
 
