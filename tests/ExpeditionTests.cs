@@ -36,6 +36,7 @@ public class ExpeditionTests
         game.Do("click Crater");
         Assert.Equal(SquadState.Traveling, Squad.CurrentState);
         Assert.True(hq.IsPioneerLockedInExpedition(Pioneer("Алексей")));
+        Assert.All(Pioneer("Алексей").GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(new Color(0.3f, 0.3f, 0.3f), r.color));
         Assert.Equal(5, GameManager.Instance.GetTotalBasePioneersCount());
 
         game.Do("wait 30");
@@ -60,6 +61,7 @@ public class ExpeditionTests
         Assert.Equal(SquadState.IdleAtBase, Squad.CurrentState);
         Assert.Equal(regolith + 20, game.Stock(ResourceType.Regolith));
         Assert.False(hq.IsPioneerLockedInExpedition(Pioneer("Алексей")));
+        Assert.All(Pioneer("Алексей").GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(Color.white, r.color));
         Assert.Equal(Squad.squadName + " вернулся домой с добычей!", game.Text("NotificationText"));
 
         game.Do("click Camp");

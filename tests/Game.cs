@@ -21,6 +21,7 @@ public sealed class Game
     public Game Do(params string[] commands)
     {
         foreach (var command in commands) Host.Execute(command);
+        Assert.Equal(0, EngineHost.ExceptionCount); // the game's messages threw nothing
         return this;
     }
 

@@ -270,7 +270,7 @@ namespace UnityEngine
         {
             foreach (var go in objects.Where(o => o.transform.parent == null).ToList()) DestroyNow(go);
             objects.Clear(); components.Clear(); behaviours.Clear(); destroys.Clear(); coroutines.Clear(); invokes.Clear(); scenes.Clear();
-            pendingScene = null; ActiveScene = null; QuitRequested = false;
+            pendingScene = null; ActiveScene = null; QuitRequested = false; ExceptionCount = 0;
             Time.timeScale = 1f;
             Input.InputState.Reset();
         }
