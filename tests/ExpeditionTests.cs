@@ -91,6 +91,9 @@ public class ExpeditionTests
         Assert.DoesNotContain(Object.FindObjectsByType<PioneerBase>(FindObjectsSortMode.None), p => p.DisplayName == "Алексей");
         Assert.True(game.Host.Find("ExpeditionLossWindow").activeSelf);
         Assert.Contains("СВЯЗЬ ПОТЕРЯНА", game.Text("LossText"));
+        var ridge = game.Find<CanvasGroup>("Ridge"); // found from day 3, drawn but closed in a storm
+        Assert.Equal(1f, ridge.alpha);
+        Assert.False(ridge.blocksRaycasts);
     }
 
     [Fact]

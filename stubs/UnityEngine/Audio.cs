@@ -33,8 +33,8 @@ namespace UnityEngine
         public float minDistance = 1f;
         public float maxDistance = 500f;
         public bool ignoreListenerPause;
-        private bool playing;
-        private float startedAt;
+        [System.NonSerialized] private bool playing;
+        [System.NonSerialized] private float startedAt;
 
         /// <summary>Playing from Play until Stop, or until the clip's length has passed unscaled for a source that does not loop.</summary>
         public bool isPlaying => playing && (loop || clip == null || Time.unscaledTime - startedAt < clip.length);

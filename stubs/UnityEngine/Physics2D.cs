@@ -11,9 +11,9 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
-        private bool synced;
-        private Vector3 syncedPosition, syncedScale;
-        private Quaternion syncedRotation;
+        [System.NonSerialized] private bool synced;
+        [System.NonSerialized] private Vector3 syncedPosition, syncedScale;
+        [System.NonSerialized] private Quaternion syncedRotation;
 
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
