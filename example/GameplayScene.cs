@@ -52,14 +52,13 @@ public static class GameplayScene
 
         var prefabs = new RoomPrefabs();
         var buildings = prefabs.Buildings();
-        var crew = BuildWorld(prefabs);
+        BuildWorld(prefabs);
         BuildCanvas(state, game, day, buildings);
         game.Set("targetBuildings", new List<ConstructionObjective>
         {
             new ConstructionObjective { buildingData = buildings.First(b => b.Prefab == prefabs.Mine), requiredCount = 2 },
             new ConstructionObjective { buildingData = buildings.First(b => b.Prefab == prefabs.Relay), requiredCount = 1 },
         });
-        crew.transform.SetAsLastSibling();
     }
 
     static void BuildResources()
@@ -108,7 +107,7 @@ public static class GameplayScene
     }
 
     /// <summary>The rooms of the starting base, its crew, and the room that seats them.</summary>
-    static GameObject BuildWorld(RoomPrefabs prefabs)
+    static void BuildWorld(RoomPrefabs prefabs)
     {
         RoomBase Place(GameObject prefab, string name, int x, int y)
         {
@@ -137,7 +136,6 @@ public static class GameplayScene
         Seat(generator, "Иван", PioneerRole.Electrician);
         Seat(greenhouse, "Пётр", PioneerRole.Miner);
         Seat(mine, "Ольга", PioneerRole.Miner);
-        return crew.gameObject;
     }
 
     static void BuildCanvas(GameStateManager state, GameManager game, DayManager day, List<BuildingData> buildings)

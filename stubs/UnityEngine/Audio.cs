@@ -18,7 +18,6 @@ namespace UnityEngine
     public static class AudioListener
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public class AudioSource : Behaviour

@@ -54,7 +54,7 @@ namespace UnityEngine
                 invokes.Remove(inv);
                 if (inv.target && inv.target.isActiveAndEnabled) Call(inv.target, inv.method);
             }
-            ResumeCoroutines(c => c.waitingOn == null || c.waitingOn is WaitForSeconds w && w.until <= Time.time);
+            ResumeCoroutines(c => c.waitingOn == null);
             foreach (var b in Ready()) Call(b, "LateUpdate");
             ResumeCoroutines(c => c.waitingOn is WaitForEndOfFrame);
             foreach (var d in destroys.Where(d => d.due <= Time.time).ToList())
@@ -283,7 +283,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
-        public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
@@ -291,14 +290,12 @@ namespace UnityEngine
             deltaTime = dt * timeScale;
             time += deltaTime;
             unscaledTime += dt;
-            frameCount++;
         }
     }
 
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
         public static void Quit() => EngineHost.QuitRequested = true;
     }
 

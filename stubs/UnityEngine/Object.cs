@@ -33,7 +33,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             EngineHost.ScheduleDestroy(obj, Time.time + delay);
         }
-        public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, false, default, default);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Clone(original, parent, false, default, default);
@@ -120,7 +119,6 @@ namespace UnityEngine
 
         internal IEnumerable<T> Live<T>() => components.Where(c => !c.destroyed).OfType<T>();
         public T GetComponent<T>() => Live<T>().FirstOrDefault();
-        public Component GetComponent(Type t) => components.FirstOrDefault(c => !c.destroyed && t.IsInstanceOfType(c));
         public T[] GetComponents<T>() => Live<T>().ToArray();
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -154,7 +152,6 @@ namespace UnityEngine
         public string tag { get => owner.tag; set => owner.tag = value; }
         public bool CompareTag(string t) => owner.CompareTag(t);
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type t) => owner.GetComponent(t);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public bool TryGetComponent<T>(out T component) => owner.TryGetComponent(out component);
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
@@ -180,7 +177,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
         public void SetAsFirstSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Insert(0, this); } }
-        public void SetAsLastSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Add(this); } }
 
         internal IEnumerable<Transform> Subtree()
         {
@@ -201,7 +197,6 @@ namespace UnityEngine
         }
         public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -255,8 +250,6 @@ namespace UnityEngine
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         /// <summary>With the anchors together at the parent's centre, this is the local position.</summary>
         public Vector2 anchoredPosition
         {
@@ -291,11 +284,6 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float until;
-        public WaitForSeconds(float seconds) { until = Time.time + seconds; }
-    }
 
     public class MonoBehaviour : Behaviour
     {
@@ -309,12 +297,10 @@ namespace UnityEngine
             return c;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { foreach (var c in EngineHost.coroutines) if (c.owner == this) c.done = true; }
         public void Invoke(string methodName, float time) => EngineHost.invokes.Add((this, methodName, Time.time + time));
-        public void CancelInvoke() => EngineHost.invokes.RemoveAll(i => i.target == this);
     }
 
-    public static class Cloner
+    internal static class Cloner
     {
         internal static T Clone<T>(T original, Transform parent, bool worldStays, Vector3 pos, Quaternion rot, bool place = false) where T : Object
         {
@@ -352,7 +338,7 @@ namespace UnityEngine
             dst.transform.localScale = src.transform.localScale;
             if (src.transform is RectTransform sr && dst.transform is RectTransform dr)
             {
-                dr.sizeDelta = sr.sizeDelta; dr.pivot = sr.pivot; dr.anchorMin = sr.anchorMin; dr.anchorMax = sr.anchorMax;
+                dr.sizeDelta = sr.sizeDelta; dr.pivot = sr.pivot;
             }
             foreach (var c in src.components.Where(c => !c.destroyed && !(c is Transform)))
                 map[c] = dst.AddComponent(c.GetType());

@@ -15,8 +15,6 @@ namespace UnityEngine
         [System.NonSerialized] private Vector3 syncedPosition, syncedScale;
         [System.NonSerialized] private Quaternion syncedRotation;
 
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
-
         /// <summary>Physics sees the transform as it was at the last physics step or SyncTransforms.</summary>
         internal void Sync()
         {
@@ -39,7 +37,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
 
         public override bool OverlapPoint(Vector2 point)
         {
@@ -82,7 +80,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Vector2 point { get; internal set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public static class Physics2D

@@ -42,7 +42,6 @@ namespace UnityEngine
         public int width;
         public int height;
         public RefreshRate refreshRateRatio;
-        public override string ToString() => $"{width} x {height} @ {refreshRateRatio.value}Hz";
     }
 
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
@@ -136,7 +135,6 @@ namespace UnityEngine
         public Texture mainTexture;
         public Material(Shader shader) { this.shader = shader; }
         public void SetVector(string name, Vector4 value) => vectors[name] = value;
-        public Vector4 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : default;
     }
 
     public class Renderer : Component
@@ -165,7 +163,6 @@ namespace UnityEngine
             set => Array.Resize(ref positions, value);
         }
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public class Animator : Behaviour
@@ -173,7 +170,6 @@ namespace UnityEngine
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public string currentState { get; private set; }
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
         public void Play(string stateName) => currentState = stateName;
     }
 

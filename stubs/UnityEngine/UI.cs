@@ -76,7 +76,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public Sprite sprite;
-        public float fillAmount = 1f;
     }
 
     public class Selectable : MonoBehaviour
@@ -153,8 +152,6 @@ namespace TMPro
 
     public class TMP_InputField : UnityEngine.UI.Selectable
     {
-        [Serializable] public class OnChangeEvent : UnityEngine.Events.UnityEvent<string> { }
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
         public TMP_Text textComponent;
         private string textValue = "";
 
@@ -167,7 +164,6 @@ namespace TMPro
                 if (textValue == value) return;
                 textValue = value;
                 if (textComponent != null) textComponent.text = value;
-                onValueChanged.Invoke(value);
             }
         }
     }
@@ -199,7 +195,6 @@ namespace TMPro
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetValueWithoutNotify(int v) { valueField = v; RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); valueField = 0; }
         public void AddOptions(List<string> texts) => options.AddRange(texts.Select(t => new OptionData(t)));
         public void RefreshShownValue()
