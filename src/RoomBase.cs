@@ -341,9 +341,9 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
 
         consumptionTimer += Time.deltaTime;
         
-        // The equality holds only on the first frame after the timer was zero, so a fresh cycle
-        // pays up front instead of a full base duration later.
-        if (consumptionTimer >= runtimeBaseTickDuration || consumptionTimer == Time.deltaTime)
+        // The equality holds only on the first running frame after the timer was zero, so a fresh
+        // cycle pays up front instead of a full base duration later; paused frames pay nothing.
+        if (consumptionTimer >= runtimeBaseTickDuration || (consumptionTimer == Time.deltaTime && Time.deltaTime > 0f))
         {            
             if (TryPayForNewTick())
             {

@@ -51,6 +51,23 @@ public class EconomyTests
         Assert.Contains("Не работает из-за бури", game.Text("TooltipText"));
     }
 
+    [Fact]
+    public void ARoomStaffedDuringAPausePaysOnlyWhenTimeRunsAgain()
+    {
+        var game = new Game("Story").Do("wait 1");
+        var greenhouse = Room(game, "Greenhouse");
+        greenhouse.EvacuateAllPioneersTo(Room(game, "Hub"));
+        game.Do("click Pause");
+        int power = game.Stock(ResourceType.Electricity);
+        var maria = Object.FindObjectsByType<PioneerBase>(FindObjectsSortMode.None).Single(p => p.DisplayName == "Мария");
+        Room(game, "Hub").RemovePioneer(maria);
+        greenhouse.AssignPioneer(maria);
+        game.Do("wait 1");
+        Assert.Equal(power, game.Stock(ResourceType.Electricity));
+        game.Do("click Resume");
+        Assert.Equal(power - 1, game.Stock(ResourceType.Electricity));
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
