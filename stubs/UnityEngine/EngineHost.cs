@@ -158,20 +158,20 @@ namespace UnityEngine
             {
                 var all = go.transform.Subtree().Select(t => t.gameObject).ToList();
                 foreach (var b in all.SelectMany(g => g.Live<MonoBehaviour>()).ToList()) Dispose(b);
-                go.transform.parentValue?.children.Remove(go.transform);
+                go.transform.parentValue?.children.RemoveRef(go.transform);
                 go.transform.parentValue = null;
                 foreach (var g in all)
                 {
                     foreach (var c in g.components) { c.destroyed = true; Untrack(c); }
                     g.destroyed = true;
-                    objects.Remove(g);
+                    objects.RemoveRef(g);
                 }
             }
             else if (obj is Component c)
             {
                 if (c is MonoBehaviour b) Dispose(b);
                 c.destroyed = true;
-                c.gameObject.components.Remove(c);
+                c.gameObject.components.RemoveRef(c);
                 Untrack(c);
             }
             else obj.destroyed = true;
@@ -183,13 +183,13 @@ namespace UnityEngine
             if (b.enableCalled) { b.enableCalled = false; Call(b, "OnDisable"); }
             if (b.awakeCalled) Call(b, "OnDestroy");
             b.destroyed = true;
-            behaviours.Remove(b);
+            behaviours.RemoveRef(b);
         }
 
         static readonly Dictionary<Type, List<Component>> byType = new Dictionary<Type, List<Component>>();
         static int componentsVersion, byTypeVersion;
         internal static void Track(Component c) { components.Add(c); componentsVersion++; }
-        internal static void Untrack(Component c) { components.Remove(c); componentsVersion++; }
+        internal static void Untrack(Component c) { components.RemoveRef(c); componentsVersion++; }
 
         internal static List<T> SceneComponents<T>(bool includeInactive)
         {
@@ -263,6 +263,13 @@ namespace UnityEngine
             foreach (var c in coroutines.Where(c => !c.done && due(c)).ToList())
                 if (!c.done && c.owner) AdvanceCoroutine(c);
             coroutines.RemoveAll(c => c.done || !c.owner);
+        }
+
+        /// <summary>Removes this very item: a destroyed object equals every other destroyed one.</summary>
+        internal static void RemoveRef<T>(this List<T> list, T item) where T : class
+        {
+            int i = list.FindIndex(x => ReferenceEquals(x, item));
+            if (i >= 0) list.RemoveAt(i);
         }
 
         /// <summary>Drops every object and registration, for a fresh start (tests).</summary>

@@ -176,7 +176,7 @@ namespace UnityEngine
         public bool IsChildOf(Transform ancestor) => this == ancestor || parentValue != null && parentValue.IsChildOf(ancestor);
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public void SetAsFirstSibling() { if (parentValue != null) { parentValue.children.Remove(this); parentValue.children.Insert(0, this); } }
+        public void SetAsFirstSibling() { if (parentValue != null) { parentValue.children.RemoveRef(this); parentValue.children.Insert(0, this); } }
 
         internal IEnumerable<Transform> Subtree()
         {
@@ -220,7 +220,7 @@ namespace UnityEngine
         {
             bool wasActive = gameObject.activeInHierarchy;
             Vector3 p = position; Quaternion r = rotation; Vector3 s = lossyScale;
-            parentValue?.children.Remove(this);
+            parentValue?.children.RemoveRef(this);
             parentValue = newParent;
             newParent?.children.Add(this);
             if (worldPositionStays)
