@@ -90,7 +90,7 @@ public class EconomyTests
         game.Do("click Speed3", "wait 120");
         Assert.Equal(4, DayManager.Instance.DayCount);
         Assert.Equal(restored, !game.Text("Objectives").Contains("КРИЗИС"));
-        var gameOver = Object.FindObjectsByType<GameManager>(FindObjectsSortMode.None)[0].Get("gameOverWindowObject") as GameObject;
+        var gameOver = GameManager.Instance.Get("gameOverWindowObject") as GameObject;
         Assert.Equal(!restored, gameOver.activeSelf);
         if (!restored) Assert.Contains("Провианта за отведенное время. (Требовалось: 180 ед.)", game.Text("GameOverText"));
     }

@@ -121,7 +121,7 @@ namespace UnityEngine
         }
 
         /// <summary>OnDisable for the behaviours under an object about to go inactive; their coroutines stop.</summary>
-        internal static void Deactivate(GameObject go, bool alreadyInactive = false)
+        internal static void Deactivate(GameObject go)
         {
             foreach (var t in go.transform.Subtree().ToList())
                 foreach (var b in t.gameObject.Live<MonoBehaviour>())

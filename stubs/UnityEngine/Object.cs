@@ -230,7 +230,7 @@ namespace UnityEngine
                 localScale = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
             }
             bool nowActive = gameObject.activeInHierarchy;
-            if (wasActive && !nowActive) EngineHost.Deactivate(gameObject, true);
+            if (wasActive && !nowActive) EngineHost.Deactivate(gameObject);
             if (!wasActive && nowActive) EngineHost.Activate(gameObject);
         }
 
