@@ -247,8 +247,11 @@ public class DayManager : MonoBehaviour
                     for (int p = squad.pioneersInSquad.Count - 1; p >= 0; p--)
                     {
                         PioneerBase pioneer = squad.pioneersInSquad[p];
+                        // A lost pioneer leaves the squad and then its room, so neither counts it.
+                        squad.pioneersInSquad.RemoveAt(p);
                         if (pioneer != null && pioneer.gameObject != null)
                         {
+                            if (pioneer.CurrentRoom != null) pioneer.CurrentRoom.RemovePioneer(pioneer);
                             Destroy(pioneer.gameObject);
                         }
                     }
@@ -256,7 +259,7 @@ public class DayManager : MonoBehaviour
                 }
 
                 Destroy(squad.gameObject);
-                ExpeditionManager.Instance.activeSquads.RemoveAt(i);
+                ExpeditionManager.Instance.activeSquads.Remove(squad);
             }
         }
 

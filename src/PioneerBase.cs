@@ -354,6 +354,8 @@ public abstract class PioneerBase : MonoBehaviour, IBeginDragHandler, IDragHandl
 
         if (currentRoom != null)
             currentRoom.RemovePioneer(this);
+        // A room that refuses the removal ends the drag and keeps the pioneer seated.
+        if (!isDragging) return;
 
         if (Time.timeScale == 0f)
             UnityEngine.Physics2D.simulationMode = SimulationMode2D.Script;

@@ -220,12 +220,12 @@ public class Room_IntelligenceHeadquarters : RoomBase
     }
 
     /// <summary>
-    /// While the squad is away, a removal is cancelled: the drag is ended, the pioneer is re-added
-    /// if it is missing, and it is placed back in the room.
+    /// While the squad is away, removing one of its pioneers is cancelled: the drag is ended, the
+    /// pioneer is re-added if it is missing, and it is placed back in the room.
     /// </summary>
     public override void RemovePioneer(PioneerBase pioneer)
     {
-        if (boundSquad != null && boundSquad.CurrentState != SquadState.IdleAtBase)
+        if (boundSquad != null && boundSquad.CurrentState != SquadState.IdleAtBase && boundSquad.pioneersInSquad.Contains(pioneer))
         {
             PointerEventData dummyData = new PointerEventData(EventSystem.current);
             pioneer.OnEndDrag(dummyData);

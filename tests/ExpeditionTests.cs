@@ -38,6 +38,8 @@ public class ExpeditionTests
         Assert.True(hq.IsPioneerLockedInExpedition(Pioneer("Алексей")));
         Assert.All(Pioneer("Алексей").GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(new Color(0.3f, 0.3f, 0.3f), r.color));
         Assert.Equal(5, GameManager.Instance.GetTotalBasePioneersCount());
+        Move(game, "Алексей", game.Find<RoomBase>("Hub")); // refused while the squad is away
+        Assert.Same(hq, Pioneer("Алексей").CurrentRoom);
 
         game.Do("wait 30");
         Assert.Equal(SquadState.Exploring, Squad.CurrentState);
@@ -63,6 +65,9 @@ public class ExpeditionTests
         Assert.False(hq.IsPioneerLockedInExpedition(Pioneer("Алексей")));
         Assert.All(Pioneer("Алексей").GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(Color.white, r.color));
         Assert.Equal(Squad.squadName + " вернулся домой с добычей!", game.Text("NotificationText"));
+        Move(game, "Алексей", game.Find<RoomBase>("Hub"));
+        Assert.Same(game.Find<RoomBase>("Hub"), Pioneer("Алексей").CurrentRoom);
+        Move(game, "Алексей", hq);
 
         game.Do("click Camp");
         Assert.Equal(SquadState.Traveling, Squad.CurrentState);
@@ -82,18 +87,26 @@ public class ExpeditionTests
     [Fact]
     public void AStormDestroysASquadAwayFromBaseAndShowsTheLoss()
     {
-        var (game, _) = WithHeadquarters();
+        var (game, hq) = WithHeadquarters();
+        Move(game, "Мария", hq);
         game.Do("click MapButton", "click Camp");
         DayManager.Instance.DayCount = 13;
         game.Do("click Speed3", "wait 41");
         Assert.True(DayManager.Instance.IsStormActive);
         Assert.Empty(ExpeditionManager.Instance.activeSquads);
         Assert.DoesNotContain(Object.FindObjectsByType<PioneerBase>(FindObjectsSortMode.None), p => p.DisplayName == "Алексей");
+        Assert.Equal(0, hq.CurrentOccupants);
+        Assert.Equal(3, GameManager.Instance.GetTotalBasePioneersCount());
         Assert.True(game.Host.Find("ExpeditionLossWindow").activeSelf);
         Assert.Contains("СВЯЗЬ ПОТЕРЯНА", game.Text("LossText"));
         var ridge = game.Find<CanvasGroup>("Ridge"); // found from day 3, drawn but closed in a storm
         Assert.Equal(1f, ridge.alpha);
         Assert.False(ridge.blocksRaycasts);
+
+        game.Do("click LossClose");
+        Move(game, "Иван", hq);
+        Assert.Same(hq, Pioneer("Иван").CurrentRoom);
+        Assert.Equal(new[] { Pioneer("Иван") }, Squad.pioneersInSquad);
     }
 
     [Fact]
