@@ -207,7 +207,11 @@ public class Host
             var p = Screen(pioneer.transform.position);
             output.WriteLine($"pioneer {pioneer.DisplayName} at ({p.x:0}, {p.y:0}) in {(pioneer.CurrentRoom != null ? pioneer.CurrentRoom.name : "no room")}");
         }
+        foreach (var layer in Object.FindObjectsByType<ParallaxBackground>(FindObjectsSortMode.None).Select(l => l.transform))
+            output.WriteLine($"layer {layer.name} at ({layer.position.x:0.##}, {layer.position.y:0.##}), scale ({layer.localScale.x:0.##}, {layer.localScale.y:0.##})");
         foreach (var source in Object.FindObjectsByType<AudioSource>(FindObjectsSortMode.None).Where(s => s.isPlaying))
             output.WriteLine($"sound {source.name}: {(source.clip != null ? source.clip.name : "-")} volume {source.volume:0.00}");
+        if (Kit.Mixer.GetFloat("MusicVolume", out float music) && Kit.Mixer.GetFloat("SFXVolume", out float effects))
+            output.WriteLine($"mixer music {music:0.#} dB, effects {effects:0.#} dB");
     }
 }

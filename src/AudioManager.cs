@@ -74,6 +74,7 @@ public class AudioManager : MonoBehaviour
     [SerializeField] private AudioData gameOver;
 
     private float _normalSFXVolume;
+    private bool _isSFXPaused;
     private const string SFX_VOLUME_PARAM = "SFXVolume";
 
     private void Awake()
@@ -263,8 +264,10 @@ public class AudioManager : MonoBehaviour
     public void SetPauseAudio(bool isPaused)
     {
         // -80 dB is the mixer floor and acts as silence; the level before the pause is kept to
-        // restore it.
-        if (isPaused && mainMixer.GetFloat(SFX_VOLUME_PARAM, out float currentDb) && currentDb > -80f) _normalSFXVolume = currentDb;
+        // restore it, and a call that does not change the pause changes nothing.
+        if (isPaused == _isSFXPaused) return;
+        _isSFXPaused = isPaused;
+        if (isPaused) mainMixer.GetFloat(SFX_VOLUME_PARAM, out _normalSFXVolume);
         float targetDb = isPaused ? -80f : _normalSFXVolume;
         mainMixer.SetFloat(SFX_VOLUME_PARAM, targetDb);
     }

@@ -35,6 +35,8 @@ public class ParallaxBackground : MonoBehaviour
 
     private Transform cameraTransform;
     private Vector3 lastCameraPosition;
+    // Position from the parallax moves alone; the anchor's shift is applied on top each frame.
+    private Vector3 parallaxPosition;
     private SpriteRenderer spriteRenderer;
     private float textureUnitSizeX;
     private Vector3 initialScale;
@@ -56,6 +58,7 @@ public class ParallaxBackground : MonoBehaviour
 
         cameraTransform = targetCamera.transform;
         lastCameraPosition = cameraTransform.position;
+        parallaxPosition = transform.position;
 
         spriteRenderer = GetComponent<SpriteRenderer>();
         initialScale = transform.localScale;
@@ -96,11 +99,12 @@ public class ParallaxBackground : MonoBehaviour
         Vector3 deltaMovement = cameraTransform.position - lastCameraPosition;
         // Moves by the part of the camera movement not cancelled by parallax; effect 0.5 with a
         // camera step of 2 moves the layer 1.
-        Vector3 newPosition = transform.position + new Vector3(
+        parallaxPosition += new Vector3(
             deltaMovement.x * (1f - parallaxEffectX),
             deltaMovement.y * (1f - parallaxEffectY),
             0
         );
+        Vector3 newPosition = parallaxPosition;
 
         // --- 3. Вертикальный Якорь (Anchor to Camera Bottom) ---
         if (anchorToBottom && spriteRenderer != null && spriteRenderer.sprite != null)
@@ -159,6 +163,7 @@ public class ParallaxBackground : MonoBehaviour
                     transform.position.y,
                     transform.position.z
                 );
+                parallaxPosition.x = transform.position.x;
             }
         }
     }

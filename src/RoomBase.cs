@@ -152,7 +152,8 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
 
     protected virtual void OnPioneerLeft(PioneerBase pioneer)
     {
-        if (assignedPioneers.Count == 0)
+        // An automated room goes on working, and sounding, with nobody in it.
+        if (assignedPioneers.Count == 0 && !allowAutomation)
         {
             RoomAudio.SetRoomAudioActive(false);
         }

@@ -45,11 +45,14 @@ public class PresentationTests
         var layer = game.Host.Find("Background").transform;
         float height = 15f, width = 10f;
         Vector3 camera = Camera.transform.position, start = layer.position;
-        game.Do("mouse 960 540", "press right", "mouse 1100 540", "wait 2", "release right");
+        float top = start.y + height * layer.localScale.y * 0.5f;
+        game.Do("mouse 960 540", "press right", "mouse 1100 400", "wait 2", "release right", "wait 1");
+        Assert.True(Camera.transform.position.y > camera.y);
         Assert.Equal((Camera.transform.position.x - camera.x) * 0.5f, layer.position.x - start.x, 2);
         float scale = Mathf.Lerp(Camera.orthographicSize / 5f, 1f, 0.5f);
         Assert.Equal(scale, layer.localScale.x, 3);
         Assert.Equal(-32f, layer.position.y - height * layer.localScale.y * 0.5f, 2); // bottom at the lower bound, less the offset
+        Assert.Equal(top + (Camera.transform.position.y - camera.y) * 0.7f, layer.position.y + height * layer.localScale.y * 0.5f, 2); // top kept
 
         game.Do("scroll -200", "wait 2");
         Assert.True(layer.localScale.x > scale);
@@ -86,6 +89,8 @@ public class PresentationTests
         Assert.True(loop.isPlaying);
         generator.EvacuateAllPioneersTo(game.Find<RoomBase>("Hub"));
         Assert.False(loop.isPlaying);
+        game.Find<RoomBase>("Hub").EvacuateAllPioneersTo(generator);
+        Assert.True(Sources().Single(s => s.clip.name == "Loop_" + RoomType.Hub).isPlaying); // automated: works with nobody in it
 
         DayManager.Instance.DayCount = 13;
         game.Do("click Speed3", NextDayAtTripleSpeed());
@@ -106,10 +111,15 @@ public class PresentationTests
     {
         var game = new Game("Story").Do("wait 3");
         Kit.Mixer.SetFloat("SFXVolume", -12f);
+        game.Do("click Resume"); // with no pause before it, changes nothing
+        Assert.True(Kit.Mixer.GetFloat("SFXVolume", out float level) && level == -12f);
         game.Do("click Pause");
         Assert.True(Kit.Mixer.GetFloat("SFXVolume", out float paused) && paused == -80f);
         game.Do("click Pause", "click Resume");
         Assert.True(Kit.Mixer.GetFloat("SFXVolume", out float resumed) && resumed == -12f);
+        Kit.Mixer.SetFloat("SFXVolume", -80f); // effects set to silence
+        game.Do("click Pause", "click Resume");
+        Assert.True(Kit.Mixer.GetFloat("SFXVolume", out float silent) && silent == -80f);
 
         GameManager.Instance.TriggerGameOver("test");
         Assert.True(Playing("gameOver"));
