@@ -282,7 +282,9 @@ public static class GameplayScene
             box.size = new Vector2(2 * Cell, Cell);
             box.offset = new Vector2(Cell, Cell / 2);
             go.GetComponent<RoomAudioEmitter>().Set("roomType", type);
-            var seats = Enumerable.Range(0, 4).Select(i => Kit.Obj("Seat" + i, go.transform).At(1f + i * 2f, 0.5f).transform).ToList();
+            // A seat for each pioneer the largest level holds, spread over the room's width.
+            var seats = Enumerable.Range(0, capacity + 2).Select(i => Kit.Obj("Seat" + i, go.transform).At((i + 0.5f) * 2 * Cell / (capacity + 2), 0.5f).transform).ToList();
+            bool makes = typeof(T) != typeof(Room_Hub); // the hub makes nothing: its levels raise its capacity only
 
             var room = go.GetComponent<T>();
             room.Set("displayName", display).Set("maxCapacity", capacity).Set("pioneerSeatPoints", seats)
@@ -295,16 +297,16 @@ public static class GameplayScene
                     LevelConfigs = new List<LevelConfig>
                     {
                         new LevelConfig { LevelNumber = 2, UpgradeCost = new List<ResourceCost> { Cost(ResourceType.Regolith, 10) },
-                            MaxCapacity = capacity + 1, AmountPerTick = settings.BaseAmountPerTick + 1, BaseTickDuration = settings.BaseTickDuration * 0.8f },
+                            MaxCapacity = capacity + 1, AmountPerTick = settings.BaseAmountPerTick + (makes ? 1 : 0), BaseTickDuration = settings.BaseTickDuration * (makes ? 0.8f : 1f) },
                         new LevelConfig { LevelNumber = 3, UpgradeCost = new List<ResourceCost> { Cost(ResourceType.Regolith, 15), Cost(ResourceType.Titanium, 2) },
-                            MaxCapacity = capacity + 2, AmountPerTick = settings.BaseAmountPerTick + 2, BaseTickDuration = settings.BaseTickDuration * 0.6f },
+                            MaxCapacity = capacity + 2, AmountPerTick = settings.BaseAmountPerTick + (makes ? 2 : 0), BaseTickDuration = settings.BaseTickDuration * (makes ? 0.6f : 1f) },
                     },
                 });
 
-            var bar = Kit.Obj("ProgressBar", go.transform, typeof(Slider), typeof(RoomProgressBarUI)).At(Cell, Cell + 0.3f);
-            bar.GetComponent<RoomProgressBarUI>().Set("visualContainer", Kit.Obj("Fill", bar.transform));
-            if (typeof(T) != typeof(Room_Hub))
+            if (makes)
             {
+                var bar = Kit.Obj("ProgressBar", go.transform, typeof(Slider), typeof(RoomProgressBarUI)).At(Cell, Cell + 0.3f);
+                bar.GetComponent<RoomProgressBarUI>().Set("visualContainer", Kit.Obj("Fill", bar.transform));
                 var demolish = Kit.Obj("DemolishButton", go.transform, typeof(Image), typeof(Button), typeof(RoomDemolishButton)).At(0.5f, Cell - 0.5f);
                 Kit.Text("Label", demolish.transform, "Снести");
                 demolish.SetActive(false);

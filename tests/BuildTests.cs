@@ -37,7 +37,7 @@ public class BuildTests
         Assert.Equal(regolith - 10, game.Stock(ResourceType.Regolith));
         Assert.Equal(2, Count<Room_Generator>());
 
-        game.Do(game.MouseOnCell(-2, -1), "drag BuildingCard#4", "release left", "wait 0.1");
+        game.Do(game.MouseOnCell(-2, -1), "drag BuildingCard#4", "release left");
         Assert.Equal(2, Count<Room_Mine>());
         Assert.Contains("Построить Шахта: 2 / 2", game.Text("Objectives"));
     }
@@ -123,5 +123,9 @@ public class BuildTests
         Assert.Equal(3, game.Stock(ResourceType.Titanium));
         Assert.Equal(0f, game.Find<CanvasGroup>("UpgradeWindow").alpha);
         Assert.False(greenhouse.GetComponentInChildren<RoomUpgradeButton>(true).gameObject.activeSelf);
+
+        var hub = game.Find<RoomBase>("Hub"); // makes nothing: its levels raise its capacity only
+        game.Do("click Hub/UpgradeButton", "click UpgradeWindow/Buy");
+        Assert.Equal((7, 0, 10f), (hub.MaxCapacity, hub.CurrentAmountPerTick, hub.RuntimeBaseTickDuration));
     }
 }

@@ -25,7 +25,7 @@ public class PioneerTests
         var hired = Pioneer("Вася");
         Assert.Same(hub, hired.CurrentRoom);
         Assert.Equal(new[] { PioneerRole.Scout }, hired.Roles);
-        Assert.Equal(new Vector3(5, 0.5f, 0), hired.transform.position); // the third seat
+        Assert.Equal(new Vector3(2.5f, 0.5f, 0), hired.transform.position); // the third of its 8 seats
         Assert.Equal(6, Pioneers());
 
         game.Do("type PioneerCard#2/NameInput", OnRoom(game, "Mine"), "drag PioneerCard#2", "release left", "wait 0.1");
@@ -56,6 +56,17 @@ public class PioneerTests
         Assert.Equal(pioneers, Pioneers());
         game.Do("release left", "wait 0.1");
         Assert.Equal(pioneers, Pioneers());
+    }
+
+    [Fact]
+    public void EachPioneerInAFullHubIsPickedUpAlone()
+    {
+        var game = new Game("Story").Do("click OpenShop");
+        for (int i = 0; i < 4; i++) game.Do(OnRoom(game, "Hub"), "drag PioneerCard#1", "release left", "wait 0.1");
+        var hub = game.Find<RoomBase>("Hub");
+        Assert.Equal(6, hub.CurrentOccupants);
+        game.Do("click CloseShop", OnPioneer(game, "Алексей"), "press left");
+        Assert.Equal(5, hub.CurrentOccupants);
     }
 
     [Fact]

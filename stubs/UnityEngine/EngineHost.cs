@@ -56,12 +56,12 @@ namespace UnityEngine
             }
             ResumeCoroutines(c => c.waitingOn == null);
             foreach (var b in Ready()) Call(b, "LateUpdate");
-            ResumeCoroutines(c => c.waitingOn is WaitForEndOfFrame);
             foreach (var d in destroys.Where(d => d.due <= Time.time).ToList())
             {
                 destroys.Remove(d);
                 DestroyNow(d.obj);
             }
+            ResumeCoroutines(c => c.waitingOn is WaitForEndOfFrame);
             Input.InputState.EndFrame();
         }
 
