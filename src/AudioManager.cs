@@ -345,8 +345,7 @@ public class AudioManager : MonoBehaviour
     {
         if (data.clips == null || data.clips.Length == 0) return;
 
-        // Each one-shot gets its own object, destroyed 0.1 s after the clip length; pitch is not
-        // factored in, so a clip pitched below 1 is cut short.
+        // Each one-shot gets its own object, destroyed 0.1 s after the clip has played at its pitch.
         GameObject audioObj = new GameObject("TempAudio");
         AudioSource source = audioObj.AddComponent<AudioSource>();
 
@@ -358,7 +357,7 @@ public class AudioManager : MonoBehaviour
 
         source.Play();
 
-        Destroy(audioObj, source.clip.length + 0.1f);
+        Destroy(audioObj, source.clip.length / source.pitch + 0.1f);
     }
     
     public void PlayGameVictory()

@@ -89,18 +89,19 @@ public class ExpeditionLocationWindowUI : MonoBehaviour
             buttonChoiceA.gameObject.SetActive(true);
             buttonChoiceB.gameObject.SetActive(true);
 
-            // With no data the buttons still show placeholder text, but the click handlers below
-            // read location.data and would fail on null.
+            // With no data the buttons show placeholder text and a click takes a choice with no
+            // rewards.
             textChoiceA.text = location.data != null ? location.data.choiceA.description : "Выбор А";
             textChoiceB.text = location.data != null ? location.data.choiceB.description : "Выбор В";
+            ExpeditionChoice noRewards = new ExpeditionChoice { rewards = new List<ResourceCost>() };
 
             // Listeners are removed first; otherwise each reopening would stack another handler
             // and one click would run several choices.
             buttonChoiceA.onClick.RemoveAllListeners();
-            buttonChoiceA.onClick.AddListener(() => ExecuteChoice(location.data.choiceA));
+            buttonChoiceA.onClick.AddListener(() => ExecuteChoice(location.data != null ? location.data.choiceA : noRewards));
 
             buttonChoiceB.onClick.RemoveAllListeners();
-            buttonChoiceB.onClick.AddListener(() => ExecuteChoice(location.data.choiceB));
+            buttonChoiceB.onClick.AddListener(() => ExecuteChoice(location.data != null ? location.data.choiceB : noRewards));
         }
         else
         {

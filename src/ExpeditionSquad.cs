@@ -348,7 +348,7 @@ public class ExpeditionSquad : MonoBehaviour
         textureOffset -= scrollSpeed * Time.deltaTime;
 
         Image lineImg = activeLineRect.GetComponent<Image>();
-        float texWidth = lineImg.sprite.texture.width;
+        float texWidth = lineImg.sprite != null ? lineImg.sprite.texture.width : 0f;
 
         // tilingX зависит от размера: чем длиннее отрезок, тем чаще повторяются узоры
         float tilingX = (texWidth > 0f) ? (rawDistance / texWidth) : 1f;
@@ -364,6 +364,7 @@ public class ExpeditionSquad : MonoBehaviour
             Destroy(activeLineRect.gameObject);
             activeLineRect = null;
         }
+        if (uiLineMaterial != null) Destroy(uiLineMaterial);
         uiLineMaterial = null;
     }
 

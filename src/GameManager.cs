@@ -296,8 +296,6 @@ public class GameManager : MonoBehaviour
         {
             if (AudioManager.Instance != null)
             {
-                // The death sound is played both before and after the window text is set, so it is
-                // requested twice per call.
                 AudioManager.Instance.PlayExpedition_Death();
             }
 
@@ -310,11 +308,6 @@ public class GameManager : MonoBehaviour
                 // Fills the first TMP_Text found among the window's children, so the window's
                 // message label must come before any other text in its hierarchy.
                 textMesh.text = $"<color=#FF6B6B><b>СВЯЗЬ ПОТЕРЯНА</b></color>\n{expeditionDeathNotificationText}";
-            }
-
-            if (AudioManager.Instance != null)
-            {
-                AudioManager.Instance.PlayExpedition_Death();
             }
         }
     }
@@ -436,7 +429,7 @@ public class GameManager : MonoBehaviour
                 // story result is judged.
                 float timeLeftUntilEnd = DayManager.Instance.DaysInCycle - DayManager.Instance.CurrentDayInCycle - timeOfDayPercentage + 1;
                 int displayValObj = UnityEngine.Mathf.CeilToInt(UnityEngine.Mathf.Max(0, timeLeftUntilEnd));
-                sb.AppendLine($"<color=#{defHex}>- {buildObjectiveText} {objective.buildingData.DisplayName}: {currentCount} / {objective.requiredCount} ({timeDeadlineText} <color=#{timeHex}>{displayValObj} {timeDaysText})");
+                sb.AppendLine($"<color=#{defHex}>- {buildObjectiveText} {objective.buildingData.DisplayName}: {currentCount} / {objective.requiredCount} ({timeDeadlineText} <color=#{timeHex}>{displayValObj} {timeDaysText}</color>)</color>");
             }
             sb.AppendLine();
         }

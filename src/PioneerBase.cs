@@ -72,6 +72,7 @@ public abstract class PioneerBase : MonoBehaviour, IBeginDragHandler, IDragHandl
 
     // --- Тултипы и оверлей экспедиции ---
     private bool isMouseOverAnyPart = false;
+    private static int pickUpFrame = -1;
     private bool skipRootSyncThisFrame = false;
     private MonoBehaviour worldMapScript;
     private PioneerProceduralAnimator anim;
@@ -173,8 +174,10 @@ public abstract class PioneerBase : MonoBehaviour, IBeginDragHandler, IDragHandl
                 }
             }
 
-            if (foundRagdoll || foundRoot)
+            // Where pioneers overlap, one press picks up only the first of them.
+            if ((foundRagdoll || foundRoot) && pickUpFrame != Time.frameCount)
             {
+                pickUpFrame = Time.frameCount;
                 StartDragPioneer(bestHit);
             }
         }

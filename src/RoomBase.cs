@@ -188,6 +188,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
     {
         foreach (ResourceCost c in constructionCost)
         {
+            if (c.Resource == null) continue;
             if (!MainBaseInventory.Instance.HasEnough(c.Resource.Type, c.Amount))
                 return false;
         }
@@ -196,7 +197,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
 
     /// <summary>
     /// Dictionary.Add throws if two cost entries share a resource type; entries with no resource
-    /// are skipped here, but CanBuildRoom does not skip them.
+    /// are skipped here, as in CanBuildRoom.
     /// </summary>
     public void SpendConstructionResources()
     {
@@ -359,9 +360,12 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
             }
             else
             {
-               // An unpaid cycle resets production progress, so any partial cycle is lost.
+               // An unpaid cycle resets production progress, so any partial cycle is lost; the payment
+               // is tried again on the next frame, and once it succeeds the next one is a full base
+               // duration later.
                isPowered = false;
                tickTimer = 0f; 
+               consumptionTimer = 0f;
             }
         }
     }

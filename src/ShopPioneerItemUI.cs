@@ -230,9 +230,11 @@ public class ShopPioneerItemUI : MonoBehaviour, IBeginDragHandler, IDragHandler,
     {
         if (MainBaseInventory.Instance == null || hireData == null) return false;
 
-        // An empty cost list counts as affordable; a null list or a cost with no resource throws.
+        // An empty cost list counts as affordable; a null list throws, and a cost with no resource
+        // is skipped, as the cost display skips it.
         foreach (var cost in hireData.HireCost)
         {
+            if (cost.Resource == null) continue;
             if (!MainBaseInventory.Instance.HasEnough(cost.Resource.Type, cost.Amount)) return false;
         }
         return true;
@@ -244,6 +246,7 @@ public class ShopPioneerItemUI : MonoBehaviour, IBeginDragHandler, IDragHandler,
         Dictionary<ResourceType, int> costDict = new Dictionary<ResourceType, int>();
         foreach (var cost in hireData.HireCost)
         {
+            if (cost.Resource == null) continue;
             costDict.Add(cost.Resource.Type, cost.Amount);
         }
         MainBaseInventory.Instance.SpendResources(costDict);
@@ -259,7 +262,7 @@ public class ShopPioneerItemUI : MonoBehaviour, IBeginDragHandler, IDragHandler,
         sb.AppendLine();
         // Shows the name as typed, even when empty, unlike hiring, which falls back to the default
         // name.
-        sb.AppendLine($"Кандидат: {nameInputField.text}");
+        sb.AppendLine($"Кандидат: {(nameInputField != null ? nameInputField.text : string.Empty)}");
         TooltipUI.Instance.Show(sb.ToString());
     }
 

@@ -35,11 +35,13 @@ public class EconomyTests
 
         generator.EvacuateAllPioneersTo(Room(game, "Hub"));
         MainBaseInventory.Instance.TrySpendResource(ResourceType.Electricity, game.Stock(ResourceType.Electricity));
-        game.Do("wait 12.5", "enter Greenhouse");
+        game.Do("wait 32.5", "enter Greenhouse");
         Assert.False(greenhouse.IsPowered);
         Assert.Contains("Нет ресурсов!", game.Text("TooltipText"));
 
         MainBaseInventory.Instance.AddResource(ResourceType.Electricity, 50);
+        game.Do("wait 0.2");
+        Assert.Equal(49, game.Stock(ResourceType.Electricity)); // a long shortage is paid for once
         DayManager.Instance.DayCount = 13;
         game.Do("click Speed3", "wait 41", "click Speed1");
         Assert.True(DayManager.Instance.IsStormActive);

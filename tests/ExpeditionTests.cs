@@ -30,6 +30,7 @@ public class ExpeditionTests
 
         game.Do("click MapButton");
         Assert.True(ExpeditionMapUI.Instance.IsMapOpen);
+        ((GameObject)Squad.Get("uiLinePrefab")).GetComponent<UnityEngine.UI.Image>().sprite = null; // a route line with no sprite
         Assert.Equal("Кратер (0.2 дн.)", game.Text("Crater/Label")); // 60 s, twice as fast with a scout
         Assert.Equal(0f, game.Find<CanvasGroup>("Ridge").alpha);     // found on day 3
 

@@ -67,6 +67,12 @@ public class PioneerTests
         Assert.Equal(6, hub.CurrentOccupants);
         game.Do("click CloseShop", OnPioneer(game, "Алексей"), "press left");
         Assert.Equal(5, hub.CurrentOccupants);
+
+        game.Do("release left", "wait 0.1");
+        Pioneer("Мария").transform.position = Pioneer("Алексей").transform.position; // two pioneers on one spot
+        game.Do(OnPioneer(game, "Алексей"), "press left");
+        Assert.Single(Object.FindObjectsByType<PioneerBase>(FindObjectsSortMode.None), p => p.IsDragging);
+        Assert.Equal(5, hub.CurrentOccupants);
     }
 
     [Fact]

@@ -290,9 +290,11 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
+        public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
+            frameCount++;
             unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
