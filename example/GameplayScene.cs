@@ -288,7 +288,7 @@ public static class GameplayScene
 
             var room = go.GetComponent<T>();
             room.Set("displayName", display).Set("maxCapacity", capacity).Set("pioneerSeatPoints", seats)
-                .Set("widthInCells", 2).Set("heightInCells", 1).Set("l", produces).Set("allowAutomation", automation)
+                .Set("widthInCells", 2).Set("heightInCells", 1).Set("canProduceResources", produces).Set("allowAutomation", automation)
                 .Set("productionSettings", settings).Set("constructionCost", cost.ToList())
                 .Set("resourceDatabase", database).Set("resourcePopupPrefab", popup)
                 .Set("productionSpawnPoint", Kit.Obj("ProductionPoint", go.transform).At(Cell, Cell).transform)

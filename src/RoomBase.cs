@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Serialization;
 
 [RequireComponent(typeof(Collider2D))]
 public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
@@ -221,7 +222,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
     protected float runtimeBaseTickDuration; 
 
     [Header("Production Settings")]
-    [SerializeField] protected bool l; 
+    [SerializeField] [FormerlySerializedAs("l")] protected bool canProduceResources; 
     [SerializeField] protected bool allowAutomation;
     [SerializeField] protected ProductionSettings productionSettings; 
     
@@ -244,7 +245,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
     public float RuntimeBaseTickDuration => runtimeBaseTickDuration;
     public float CurrentTickDuration => currentTickDuration;
     public int CurrentAmountPerTick => runtimeAmountPerTick;    
-    public bool CanProduceResources => l;
+    public bool CanProduceResources => canProduceResources;
     public bool IsPowered => isPowered;
     protected bool isPowered = true;
     
@@ -265,7 +266,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
                 DayManager.Instance.IsStormActive) return false;
 
             // A room with no workers counts as working only when it allows automation.
-            return ((currentTotalEfficiency > 0 || allowAutomation) && l);
+            return ((currentTotalEfficiency > 0 || allowAutomation) && canProduceResources);
         }
     }
 
@@ -305,7 +306,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
 
     protected virtual void Update()
     {
-        if (!l) return;
+        if (!canProduceResources) return;
         
         if (DayManager.Instance != null &&
             !productionSettings.DoesWorkInStorm &&
@@ -571,7 +572,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
         sb.AppendLine($"");
         sb.AppendLine($"Пионеры: <b>{CurrentOccupants} / {MaxCapacity}</b>");
 
-        if (l) 
+        if (canProduceResources) 
         {
             string currentStatus = "";
             if (stopsInStorm && isStorm)
@@ -589,7 +590,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
             sb.AppendLine($"");
 
             sb.AppendLine("<b>Производство:</b>");
-            sb.AppendLine($"  +{runtimeAmountPerTick} ед. <b>{GetRoleLocalizedName(productionSettings.Resource)}</b>");
+            sb.AppendLine($"  +{runtimeAmountPerTick} ед. <b>{GetResourceLocalizedName(productionSettings.Resource)}</b>");
     
             if (currentTickDuration > 0f)
                 sb.AppendLine($"  Каждые: <b>{currentTickDuration:F1} сек.</b> (базовый цикл: {runtimeBaseTickDuration:F1} сек.)");
@@ -600,7 +601,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
             {
                 sb.AppendLine($"");
                 sb.AppendLine("<b>Потребление:</b>");
-                sb.AppendLine($"  <color=#FF6B6B>-{productionSettings.ResourceConsumptionPerTick}</color> ед. <b>{GetRoleLocalizedName(productionSettings.ConsumedResourceType)}</b>");
+                sb.AppendLine($"  <color=#FF6B6B>-{productionSettings.ResourceConsumptionPerTick}</color> ед. <b>{GetResourceLocalizedName(productionSettings.ConsumedResourceType)}</b>");
         
                 // Consumption is paid every base duration no matter how many workers there are, so
                 // the base value is shown here, not the sped-up cycle.
@@ -625,7 +626,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
             
         return sb.ToString();
     }
-    protected string GetRoleLocalizedName(ResourceType type)
+    protected string GetResourceLocalizedName(ResourceType type)
     {
         switch (type)
         {

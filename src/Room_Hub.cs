@@ -202,7 +202,7 @@ public class Room_Hub : RoomBase
         sb.AppendLine($"Всего на базе: <b>{totalBasePioneers}</b>");
         sb.AppendLine();
 
-        if (l)
+        if (canProduceResources)
         {
             string currentStatus = IsCurrentlyWorking ? "<color=#6BCB77>Работает</color>" : "<color=#FF6B6B>Нет ресурсов!</color>";
             sb.AppendLine($"Статус: {currentStatus}");
