@@ -176,8 +176,8 @@ public class ExpeditionLocation : MonoBehaviour
         // Example: a 30 s base duration with a multiplier of 3 gives 10 s, shown as 0.1 days.
         float finalSeconds = baseTimeInSeconds / speedMultiplier;
 
-        // Выполняем приведение из секунд в игровые дни (деля на 120 секунд за обычный 24-часовой день)
-        return finalSeconds / 120f;
+        // Выполняем приведение из секунд в игровые дни (деля на длину обычного 24-часового дня)
+        return finalSeconds / DayManager.DayDuration;
     }
 
     private bool IsAnySquadTravelingHere()

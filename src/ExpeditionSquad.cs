@@ -249,7 +249,7 @@ public class ExpeditionSquad : MonoBehaviour
         float timeRemainingInSeconds = Mathf.Max(0f, totalTravelTime - elapsedTravelTime);
 
         // Расчет в игровых днях
-        float daysRemaining = timeRemainingInSeconds / 120f;
+        float daysRemaining = timeRemainingInSeconds / DayManager.DayDuration;
         arrivalTimerText.text = $"{daysRemaining:F1} дн.";
     }
 

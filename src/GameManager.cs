@@ -322,9 +322,9 @@ public class GameManager : MonoBehaviour
         if (foodCrisisActive) return;
         if (DayManager.Instance == null) return;
 
-        // Converts per-tick use to per-day use, with 120 treated as seconds per day: with
+        // Converts per-tick use to per-day use over the 120 s day: with
         // TickDuration 5, tickScale = 24 ticks.
-        float tickScale = 120f / (Room_Hub.TickDuration > 0 ? Room_Hub.TickDuration : 5f);
+        float tickScale = DayManager.DayDuration / (Room_Hub.TickDuration > 0 ? Room_Hub.TickDuration : 5f);
         // Example: 10 pioneers, FoodPerPioneer 0.5, tickScale 24 gives 120 food a day; with a
         // reserve of 3 the target is 360.
         int baseF = UnityEngine.Mathf.CeilToInt(GetTotalBasePioneersCount() * Room_Hub.FoodPerPioneer * tickScale);
@@ -349,7 +349,7 @@ public class GameManager : MonoBehaviour
         if (iceCrisisActive) return;
         if (DayManager.Instance == null) return;
 
-        float tickScale = 120f / (Room_Hub.TickDuration > 0 ? Room_Hub.TickDuration : 5f);
+        float tickScale = DayManager.DayDuration / (Room_Hub.TickDuration > 0 ? Room_Hub.TickDuration : 5f);
         // Ice need is a flat base rate that ignores population: BaseIcePerTick 1 with tickScale 24
         // gives 24 a day, or 72 with a reserve of 3.
         int baseI = UnityEngine.Mathf.CeilToInt(Room_Hub.BaseIcePerTick * tickScale);

@@ -30,7 +30,6 @@ public class MainBaseInventory : InventoryBase
     {
         // A day lasts 120 s. Example: a 10 s tick with efficiency 1.5 lasts 15 s, giving 8 cycles;
         // at 2 per tick that is 16 per day.
-        float globalDayTime = 120f;
         float dynamicDailyConsumptionSum = 0f;
 
         foreach (var room in activeRooms)
@@ -45,7 +44,7 @@ public class MainBaseInventory : InventoryBase
 
                 if (room.ResourceConsumptionPerTick > 0 && currentTick > 0)
                 {
-                    float roomCyclesPerDay = globalDayTime / currentTick;
+                    float roomCyclesPerDay = DayManager.DayDuration / currentTick;
                     dynamicDailyConsumptionSum += roomCyclesPerDay * room.ResourceConsumptionPerTick;
                 }
             }
@@ -58,7 +57,6 @@ public class MainBaseInventory : InventoryBase
     /// </summary>
     public int GetTotalProductionPerDay(ResourceType type)
     {
-        float globalDayTime = 120f;
         float dynamicDailyProductionSum = 0f;
 
         foreach (var room in activeRooms)
@@ -67,7 +65,7 @@ public class MainBaseInventory : InventoryBase
             if (room.IsCurrentlyWorking && room.IsPowered && room.ProductionResource == type && room.CurrentAmountPerTick > 0 && room.CurrentTickDuration > 0)
             {
                 // Example: a 20 s tick makes 6 cycles per day; at 3 per tick that is 18 per day.
-                float roomCyclesPerDay = globalDayTime / room.CurrentTickDuration;
+                float roomCyclesPerDay = DayManager.DayDuration / room.CurrentTickDuration;
                 dynamicDailyProductionSum += roomCyclesPerDay * room.CurrentAmountPerTick;
             }
         }

@@ -126,7 +126,7 @@ public class ResourceUIElement : MonoBehaviour, IPointerEnterHandler, IPointerEx
         // --- ЗАЩИТА ОТ БАГА С ПОТРЕБЛЕНИЕМ ЕДЫ И ЛЬДА В ГЛОБАЛЬНЫЙ ЭКОНОМИЧЕСКИЙ ДЕНЬ ---
         if (dailyConsumed <= 0 && Room_Hub.TickDuration > 0f)
         {
-            float globalDayCycles = 120f / Room_Hub.TickDuration;
+            float globalDayCycles = DayManager.DayDuration / Room_Hub.TickDuration;
             string cleanName = displayName.Trim().ToLower();
 
             // А. Для еды: Считаем общее потребление ВСЕХ пионеров в игре
@@ -148,9 +148,6 @@ public class ResourceUIElement : MonoBehaviour, IPointerEnterHandler, IPointerEx
         // ------------------------------------------------------------------------------------
         int balance = dailyProduced - dailyConsumed;
 
-        // Сколько циклов в день (120 секунд) для расчетов
-        float globalDayTime = 120f;
-
         // 3. Формируем Rich Text окно
         System.Text.StringBuilder sb = new System.Text.StringBuilder();
 
@@ -160,9 +157,7 @@ public class ResourceUIElement : MonoBehaviour, IPointerEnterHandler, IPointerEx
 
         // Дополнительная информация об общем скопленном запасе на складе
         sb.AppendLine($"На складе: <b>{totalStock}</b>");
-        // The 120 s shown here must stay in step with the hard-coded day length in
-        // MainBaseInventory and above.
-        sb.AppendLine($"<size=85%><color=grey>Период расчета: глобальный день ({globalDayTime} сек)</color></size>");
+        sb.AppendLine($"<size=85%><color=grey>Период расчета: глобальный день ({DayManager.DayDuration} сек)</color></size>");
         sb.AppendLine();
 
         // Отчет о расходе и доходе
