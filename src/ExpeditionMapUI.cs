@@ -52,7 +52,7 @@ public class ExpeditionMapUI : MonoBehaviour
                 }
             }
         }
-        else if (!IsMapOpen)
+        else
         {
             tooltip.gameObject.SetActive(true);
 

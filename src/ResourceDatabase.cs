@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-[CreateAssetMenuAttribute(fileName = "ResourceDatabase", menuName = "Scriptable Objects/Resource Database")]
+[CreateAssetMenu(fileName = "ResourceDatabase", menuName = "Scriptable Objects/Resource Database")]
 public class ResourceDatabase : ScriptableObject
 {
     // Список ассетов задан в инспекторе и уже привязан к типам

@@ -437,7 +437,7 @@ public abstract class RoomBase : MonoBehaviour, IPointerEnterHandler, IPointerEx
         {
             if (allowAutomation)
             {
-                currentTickDuration = runtimeBaseTickDuration / 1f; 
+                currentTickDuration = runtimeBaseTickDuration;
             }
             else
             {

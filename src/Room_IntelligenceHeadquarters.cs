@@ -371,7 +371,6 @@ public class Room_IntelligenceHeadquarters : RoomBase
             {
                 if (PlayerPrefs.HasKey(NamePrefsKey))
                 {
-                    PlayerPrefs.GetString(NamePrefsKey);
                     PlayerPrefs.DeleteKey(NamePrefsKey);
                     PlayerPrefs.Save();
                 }
