@@ -126,13 +126,13 @@ public class ExpeditionLocationWindowUI : MonoBehaviour
         // А затем всё ссыпаем в инвентарь текущего отряда
         currentLoc.Inventory.TransferAllToSquad(currentLoc.PresentSquad.Inventory);
 
-        // --- 2. Генерация визуальных иконок лута ---
+        // Генерация визуальных иконок лута
         GenerateRewardVisuals(choice.rewards);
 
-        // --- 3. Полная зачистка локации после первого взаимодействия и сохранение outcomeText ---
+        // Полная зачистка локации после первого взаимодействия и сохранение outcomeText
         currentLoc.ClearLocation(choice.outcomeText);
 
-        // --- 4. Визуально выводим результат в этом же окне ---
+        // Визуально выводим результат в этом же окне
         descriptionText.text = choice.outcomeText;
 
         // Скрываем кнопки выбора А и В, переключаем на кнопку "Домой"

@@ -107,7 +107,7 @@ public class GameManager : MonoBehaviour
     [Header("UI Windows & Text Links")]
     [SerializeField] private GameObject victoryWindowObject;
     [SerializeField] private GameObject gameOverWindowObject;
-    [Tooltip("ПЕРЕНАПРАВЛЕНИЕ ТЗ: Перетащите сюда ваш ГОТОВЫЙ объект окна, который открывается, когда отряд прибывает на точку!")]
+    [Tooltip("Перетащите сюда ваш ГОТОВЫЙ объект окна, который открывается, когда отряд прибывает на точку!")]
     [SerializeField] private GameObject expeditionNotificationWindowObject;
 
     [SerializeField] private TMP_Text victoryResultTextMesh;

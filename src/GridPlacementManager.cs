@@ -179,7 +179,7 @@ public class GridPlacementManager : MonoBehaviour
         // Валидация размещения
         bool canPlace = CanPlaceBuilding(gridPos, currentBuildingData, previewRoomComponent);
 
-        // 3. Визуал: красим полноценно всю область модуля
+        // Визуал: красим полноценно всю область модуля
         Color previewColor = canPlace ? new Color(0f, 1f, 0f, 0.5f) : new Color(1f, 0f, 0f, 0.5f);
         
         foreach (SpriteRenderer sr in previewRenderers)
@@ -187,7 +187,7 @@ public class GridPlacementManager : MonoBehaviour
             sr.color = previewColor;
         }
 
-        // 4. ЛКМ - строительство
+        // ЛКМ - строительство
         if (Mouse.current.leftButton.wasReleasedThisFrame)
         {
             // Releasing the button on an invalid spot cancels the whole placement, not just this
@@ -314,7 +314,7 @@ public class GridPlacementManager : MonoBehaviour
             }
         }
         
-        // УВЕДОМЛЯЕМ ВЕСЬ МИР, ЧТО ВРАГИ ДОЛЖНЫ ПЕРЕСЧИТАТЬ СВОЙ НОВЫЙ ПУТЬ
+        // Сообщаем GameManager, что сетка изменилась: он обновит цели и численность
         GameManager.Instance.NotifyGridChanged();
 
         // Очищаем призрак

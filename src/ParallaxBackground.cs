@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Уровень World-Building & Immersion: 
-/// Система Кэмерас-Параллакса, анимированных неба и динамических фонов.
+/// Система параллакса камеры, анимированных неба и динамических фонов.
 /// Размещение на объекте фона (например, Sprite Renderer Quad или Tilemap).
 /// </summary>
 public class ParallaxBackground : MonoBehaviour

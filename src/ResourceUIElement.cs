@@ -16,7 +16,7 @@ public class ResourceUIElement : MonoBehaviour, IPointerEnterHandler, IPointerEx
     [Header("UI Component Links")]
     [SerializeField] private Image iconImage;
     [SerializeField] private TMP_Text countText;
-    [SerializeField] private TMP_Text nameText; // Добавили поле для названия
+    [SerializeField] private TMP_Text nameText;
 
     // Ссылка на паспортные данные текущего настроенного ресурса
     private ResourceData resourcePassport;
@@ -25,7 +25,7 @@ public class ResourceUIElement : MonoBehaviour, IPointerEnterHandler, IPointerEx
     public ResourceType TrackedType => trackedType;
 
     /// <summary>
-    /// (ДЕЙСТВИЕ 1). Настраивает статичный внешний вид.
+    /// Настраивает статичный внешний вид.
     /// </summary>
     public void SetupVisuals(ResourceData data)
     {
@@ -48,7 +48,7 @@ public class ResourceUIElement : MonoBehaviour, IPointerEnterHandler, IPointerEx
     }
 
     /// <summary>
-    /// (ДЕЙСТВИЕ 2). Обновляет только динамическую цифру.
+    /// Обновляет только динамическую цифру.
     /// </summary>
     public void UpdateCount(int newAmount)
     {

@@ -42,10 +42,10 @@ public class ResourcesUIPanel : MonoBehaviour
                 // 2. ВПРЫСКИВАЕМ ДАННЫЕ: Получаем ассет паспортных данных из фасада по типу ресурса
                 ResourceData visualData = resourceDatabase.GetAsset(type);
 
-                // ДЕЙСТВИЕ 1: Рисуем иконку и название единожды
+                // Рисуем иконку и название единожды
                 element.SetupVisuals(visualData);
 
-                // ДЕЙСТВИЕ 2: Ставим текущую цифру из реального главного инвентаря
+                // Ставим текущую цифру из реального главного инвентаря
                 int startingAmount = MainBaseInventory.Instance.GetResourceCount(type);
                 element.UpdateCount(startingAmount);
 
